@@ -197,7 +197,10 @@ namespace ServiceConsumer
 			// Show the bitmap on the picture container.
 			PictureContainer.Visible = true;
 			PictureContainer.SizeMode = PictureBoxSizeMode.StretchImage;
+			Image previous = PictureContainer.Image;
 			PictureContainer.Image = im;
+			if(previous != null)
+				previous.Dispose();
 			Title.Text = "Sales Report for " + year.ToString();
 
 			UpdateStatus("Done");
